@@ -346,12 +346,14 @@ namespace DSSMoverPortableWizard {
 
 
         private void CopyFilesThreat_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e) {
+            // The outcome is taken before the save dialog opens, since the update timer clears the
+            // cancel flag while the dialog is shown.
+            bool copySuccessful = !CancelCopyAction;
             if (WriteLogFile) {
-                // With -log, the save dialog opens before the success check, so the user must
-                // answer it before the application is launched.
+                // With -log, the user must answer the save dialog before the application is launched.
                 buttonLog_Click(null, null);
             }
-            if(!CancelCopyAction) {
+            if(copySuccessful) {
                 StatusText = STATUS_COPYING_SUCCESSFUL;
                 Log += System.DateTime.Now.ToLongTimeString() + " " + StatusText + "\r\n";
                 //Launch the application from the device

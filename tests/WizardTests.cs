@@ -203,4 +203,29 @@ public class WizardTests {
             Assert.True(form.IsDisposed);
         }
     }
+
+    [Fact]
+    public void LogSwitchSavesTheLogAndACancelledCopyStaysCancelled() {
+        string file = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName() + ".txt");
+        try {
+            using (Wizard form = Create("en-US")) {
+                SetField(form, "WriteLogFile", true);
+                SetField(form, "CancelCopyAction", true);
+                ((Timer)Field(form, "StartupTimer")).Enabled = false;
+                ((SaveFileDialog)Field(form, "saveFileDialog")).FileName = file;
+                // Answers the save dialog once it is open, as the user would.
+                Timer answer = new Timer { Interval = 200 };
+                answer.Tick += (sender, e) => {
+                    foreach (Form open in Application.OpenForms) {
+                        if (open.AcceptButton != null) { answer.Stop(); open.AcceptButton.PerformClick(); return; }
+                    }
+                };
+                answer.Start();
+                Call(form, "CopyFilesThreat_RunWorkerCompleted", null, new RunWorkerCompletedEventArgs(null, null, false));
+                Assert.Equal(Field(form, "Log"), File.ReadAllText(file));
+                Assert.False(form.IsDisposed);
+            }
+        }
+        finally { File.Delete(file); }
+    }
 }
