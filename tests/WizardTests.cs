@@ -170,7 +170,7 @@ public class WizardTests {
         using (Device device = new Device())
         using (Wizard form = Create("en-US")) {
             form.Show();
-            SetField(form, "CancelCopyAction", true);
+            Call(form, "ButtonCancelCopyAction_Click", null, EventArgs.Empty);
             Call(form, "CopyFilesThreat_DoWork", null, device.Work());
             foreach (string destination in Device.Destinations) Assert.False(File.Exists("/" + destination));
             Assert.False(Directory.Exists("/DssMoverPortable"));
