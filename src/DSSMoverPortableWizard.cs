@@ -270,6 +270,8 @@ namespace DSSMoverPortableWizard {
         //Copy the source files to the device. This function is invoked by calling the BackgroundWork async function
         private void CopyFilesThreat_DoWork(object sender, DoWorkEventArgs e) {
             DriveInfo destinationDrive = (DriveInfo)e.Argument;
+            // The user's settings file, if already there, is neither overwritten nor removed on cancel.
+            bool settingsKept = System.IO.File.Exists(destinationDrive.RootDirectory.Name + "DssMoverPortable\\DssMoverPortable.ini");
             try {
                 // The application folder is created every time because it can be missing while
                 // SYSTEM and the root files still exist.
@@ -322,12 +324,13 @@ namespace DSSMoverPortableWizard {
                 Log += System.DateTime.Now.ToLongTimeString() + " " + exception.Message + "\r\n";
                 CancelCopyAction = true;
             }
-            // On cancel or error, every target file is deleted, including a kept
-            // DssMoverPortable.ini, but only if the device marker is still present; the
-            // non-recursive folder delete fails if anything is left inside it.
+            // On cancel or error, every target file except a kept DssMoverPortable.ini is deleted,
+            // but only if the device marker is still present; the non-recursive folder delete
+            // fails if anything is left inside it.
             if (CancelCopyAction) {
                 if (System.IO.File.Exists(destinationDrive.RootDirectory.Name + "SYSTEM\\ghconf.ini")) {
                     for (int outerLoop = 0; outerLoop < DestinationFilesArray.Length; outerLoop++) {
+                        if (settingsKept && DestinationFilesArray[outerLoop].Contains("DssMoverPortable.ini")) { continue; }
                         try {
                             System.IO.File.Delete(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop]);
                         }

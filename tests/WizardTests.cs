@@ -187,6 +187,14 @@ public class WizardTests {
             Assert.Equal("Searching for the device...", Field(form, "StatusText"));
             Assert.True(search.Enabled);
             Assert.False(restart.Visible);
+
+            // A cancelled reinstall removes its copy but keeps the user's settings file.
+            Directory.CreateDirectory("/DssMoverPortable");
+            File.WriteAllText("/DssMoverPortable/DssMoverPortable.ini", "user settings");
+            Call(form, "ButtonCancelCopyAction_Click", null, EventArgs.Empty);
+            Call(form, "CopyFilesThreat_DoWork", null, device.Work());
+            Assert.Equal("user settings", File.ReadAllText("/DssMoverPortable/DssMoverPortable.ini"));
+            Assert.False(File.Exists("/DssMoverPortable/DssMoverPortable.exe"));
         }
     }
 
