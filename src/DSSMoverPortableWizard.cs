@@ -272,6 +272,8 @@ namespace DSSMoverPortableWizard {
             DriveInfo destinationDrive = (DriveInfo)e.Argument;
             // The user's settings file, if already there, is neither overwritten nor removed on cancel.
             bool settingsKept = System.IO.File.Exists(destinationDrive.RootDirectory.Name + "DssMoverPortable\\DssMoverPortable.ini");
+            Stream stream = null;
+            FileStream writer = null;
             try {
                 // The application folder is created every time because it can be missing while
                 // SYSTEM and the root files still exist.
@@ -280,7 +282,7 @@ namespace DSSMoverPortableWizard {
                     // An existing DssMoverPortable.ini is kept so user settings survive a
                     // reinstall; every other file is always overwritten.
                     if (!DestinationFilesArray[outerLoop].Contains("DssMoverPortable.ini") || !System.IO.File.Exists(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop])) {
-                        Stream stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(SourceFilesArray[outerLoop]);
+                        stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(SourceFilesArray[outerLoop]);
                         if (stream != null) {
                             Log += System.DateTime.Now.ToLongTimeString() + " Reading <" + SourceFilesArray[outerLoop] + ">\r\n";
                             byte[] fileBuffer = new byte[1024 * 100]; //Copy byte array, a higher value increases the speed when larger files are copied
@@ -290,7 +292,7 @@ namespace DSSMoverPortableWizard {
                                 // read-only or hidden copy.
                                 System.IO.File.SetAttributes(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop], FileAttributes.Normal);
                             }
-                            FileStream writer = new FileStream(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop], System.IO.FileMode.Create, FileAccess.Write);
+                            writer = new FileStream(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop], System.IO.FileMode.Create, FileAccess.Write);
                             int bytesRead = 0;
                             do {
                                 bytesRead = stream.Read(fileBuffer, 0, fileBuffer.Length);
@@ -320,6 +322,9 @@ namespace DSSMoverPortableWizard {
                 }
             }
             catch (Exception exception) {
+                // Closing the open file lets the cleanup below delete it.
+                if (writer != null) { writer.Close(); }
+                if (stream != null) { stream.Close(); }
                 StatusText = STATUS_ERROR_COPYING;
                 Log += System.DateTime.Now.ToLongTimeString() + " " + exception.Message + "\r\n";
                 CancelCopyAction = true;
