@@ -286,7 +286,6 @@ namespace DSSMoverPortableWizard {
                         if (stream != null) {
                             Log += System.DateTime.Now.ToLongTimeString() + " Reading <" + SourceFilesArray[outerLoop] + ">\r\n";
                             byte[] fileBuffer = new byte[1024 * 100]; //Copy byte array, a higher value increases the speed when larger files are copied
-                            StreamReader reader = new StreamReader(stream);
                             if (System.IO.File.Exists(destinationDrive.RootDirectory.Name + DestinationFilesArray[outerLoop])) {
                                 // Clearing the attributes first lets FileMode.Create replace a
                                 // read-only or hidden copy.
@@ -310,7 +309,7 @@ namespace DSSMoverPortableWizard {
                                     break;
                                 }
                             } while (bytesRead > 0);
-                            reader.Close();
+                            stream.Close();
                             writer.Close();
                             Log += System.DateTime.Now.ToLongTimeString() + " Written <" + DestinationFilesArray[outerLoop] + ">\r\n";
                             if (CancelCopyAction) {
